@@ -1,0 +1,12 @@
+using System.Configuration;
+using DataAccessLayer;
+
+public class AccessDB
+{
+    public IDBManager dbManager;
+	public AccessDB()
+	{
+        // Throws if the dbLIMSConnString entry is missing from configuration.
+        dbManager = new DBManager((DataProvider)(int)enDataProviders.SqlClient, ConfigurationManager.ConnectionStrings["dbLIMSConnString"].ToString());
+	}
+}
