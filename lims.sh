@@ -70,8 +70,12 @@ case "${1:-}" in
         dotnet build tests/Lims.Tests -nologo -v q
         start_services
         load_db tests/Lims.Tests/App.config tests/Lims.Tests/testdata.sql
-        mono ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe tests/Lims.Tests/bin/Debug/net48/Lims.Tests.dll \
-            -appdomains required -parallel none
+        # GridTests run apart: once System.Web has started in the test domain, Mono reads settings from web
+        # configuration only, and the tests' App.config with its connection string is no longer seen.
+        for tests in "-noclass GridTests" "-class GridTests"; do
+            mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe \
+                tests/Lims.Tests/bin/Debug/net48/Lims.Tests.dll -appdomains required -parallel none $tests
+        done
         ;;
     *)
         echo "usage: ./lims.sh start|test" >&2
