@@ -81,14 +81,15 @@ sealed class TdsSession(TcpClient client, int mariaDbPort)
     void Send(MemoryStream tokens)
     {
         byte[] data = tokens.ToArray();
-        for (int offset = 0; offset < data.Length || offset == 0; offset += PacketSize - 8)
+        int offset = 0;
+        do
         {
             int length = Math.Min(PacketSize - 8, data.Length - offset);
-            bool last = offset + length >= data.Length;
+            bool last = offset + length == data.Length;
             stream.Write([0x04, (byte)(last ? 1 : 0), (byte)((length + 8) >> 8), (byte)(length + 8), 0, 0, ++packetId, 0]);
             stream.Write(data, offset, length);
-            if (last) break;
-        }
+            offset += length;
+        } while (offset < data.Length);
     }
 
     void PreLogin()
