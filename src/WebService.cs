@@ -40,18 +40,26 @@ public class WebService : System.Web.Services.WebService
     {
         DataSet myds = new DataSet();
         dbobj.dbManager.Open();
-        dbobj.dbManager.CreateParameters(10);
-        dbobj.dbManager.AddParameters(0, "@flag", 3, "Input", 0);
-        dbobj.dbManager.AddParameters(1, "@CustID", customerid, "Input", 0);
-        dbobj.dbManager.AddParameters(2, "@CustNm", "", "Input", 0);
-        dbobj.dbManager.AddParameters(3, "@CustAddress", "", "Input", 0);
-        dbobj.dbManager.AddParameters(4, "@CustPhone", "", "Input", 0);
-        dbobj.dbManager.AddParameters(5, "@CustEmail", "", "Input", 0);
-        dbobj.dbManager.AddParameters(6, "@CustContactPerson", "", "Input", 0);
-        dbobj.dbManager.AddParameters(7, "@ResultId", 0, "Output", 0);
-        dbobj.dbManager.AddParameters(8, "@OutParaID", "inoutparam", "Output", 150);
-        dbobj.dbManager.AddParameters(9, "@OutParaTable", "inoutparam", "Output", 150);
-        myds = dbobj.dbManager.ExecuteDataSet(CommandType.StoredProcedure, "sp_tbCustMaster");
+        try
+        {
+            dbobj.dbManager.CreateParameters(10);
+            dbobj.dbManager.AddParameters(0, "@flag", 3, "Input", 0);
+            dbobj.dbManager.AddParameters(1, "@CustID", customerid, "Input", 0);
+            dbobj.dbManager.AddParameters(2, "@CustNm", "", "Input", 0);
+            dbobj.dbManager.AddParameters(3, "@CustAddress", "", "Input", 0);
+            dbobj.dbManager.AddParameters(4, "@CustPhone", "", "Input", 0);
+            dbobj.dbManager.AddParameters(5, "@CustEmail", "", "Input", 0);
+            dbobj.dbManager.AddParameters(6, "@CustContactPerson", "", "Input", 0);
+            dbobj.dbManager.AddParameters(7, "@ResultId", 0, "Output", 0);
+            dbobj.dbManager.AddParameters(8, "@OutParaID", "inoutparam", "Output", 150);
+            dbobj.dbManager.AddParameters(9, "@OutParaTable", "inoutparam", "Output", 150);
+            myds = dbobj.dbManager.ExecuteDataSet(CommandType.StoredProcedure, "sp_tbCustMaster");
+        }
+        finally
+        {
+            dbobj.dbManager.Close();
+            dbobj.dbManager.Dispose();
+        }
 
         return myds.GetXml();
     }
@@ -60,22 +68,30 @@ public class WebService : System.Web.Services.WebService
     {
         DataSet myds = new DataSet();
         dbobj.dbManager.Open();
-        dbobj.dbManager.CreateParameters(14);
-        dbobj.dbManager.AddParameters(0, "@flag", 3, "Input", 0);
-        dbobj.dbManager.AddParameters(1, "@ChallanID", Convert.ToInt32(challanid), "Input", 0);
-        dbobj.dbManager.AddParameters(2, "@ChallanDate",DateTime.Now, "Input", 0);
-        dbobj.dbManager.AddParameters(3, "@CustID", "", "Input", 0);
-        dbobj.dbManager.AddParameters(4, "@Cust_Challanno", "", "Input", 0);
-        dbobj.dbManager.AddParameters(5, "@Cust_ChallanDate", DateTime.Now, "Input", 0);
-        dbobj.dbManager.AddParameters(6, "@Challan_Description", "", "Input", 0);
-        dbobj.dbManager.AddParameters(7, "@ReportDeliveryDate", DateTime.Now, "Input", 0);
-        dbobj.dbManager.AddParameters(8, "@ReceivedBy", 0, "Input", 0);
-        dbobj.dbManager.AddParameters(9, "@ReviewedBy", 0, "Input", 0);
-        dbobj.dbManager.AddParameters(10, "@Priority", "", "Input", 0);
-        dbobj.dbManager.AddParameters(11, "@ResultId", 0, "Output", 0);
-        dbobj.dbManager.AddParameters(12, "@OutParaID", "inoutparam", "Output", 150);
-        dbobj.dbManager.AddParameters(13, "@OutParaTable", "inoutparam", "Output", 150);
-        myds = dbobj.dbManager.ExecuteDataSet(CommandType.StoredProcedure, "sp_tbChallanMaster");
+        try
+        {
+            dbobj.dbManager.CreateParameters(14);
+            dbobj.dbManager.AddParameters(0, "@flag", 3, "Input", 0);
+            dbobj.dbManager.AddParameters(1, "@ChallanID", Convert.ToInt32(challanid), "Input", 0);
+            dbobj.dbManager.AddParameters(2, "@ChallanDate",DateTime.Now, "Input", 0);
+            dbobj.dbManager.AddParameters(3, "@CustID", "", "Input", 0);
+            dbobj.dbManager.AddParameters(4, "@Cust_Challanno", "", "Input", 0);
+            dbobj.dbManager.AddParameters(5, "@Cust_ChallanDate", DateTime.Now, "Input", 0);
+            dbobj.dbManager.AddParameters(6, "@Challan_Description", "", "Input", 0);
+            dbobj.dbManager.AddParameters(7, "@ReportDeliveryDate", DateTime.Now, "Input", 0);
+            dbobj.dbManager.AddParameters(8, "@ReceivedBy", 0, "Input", 0);
+            dbobj.dbManager.AddParameters(9, "@ReviewedBy", 0, "Input", 0);
+            dbobj.dbManager.AddParameters(10, "@Priority", "", "Input", 0);
+            dbobj.dbManager.AddParameters(11, "@ResultId", 0, "Output", 0);
+            dbobj.dbManager.AddParameters(12, "@OutParaID", "inoutparam", "Output", 150);
+            dbobj.dbManager.AddParameters(13, "@OutParaTable", "inoutparam", "Output", 150);
+            myds = dbobj.dbManager.ExecuteDataSet(CommandType.StoredProcedure, "sp_tbChallanMaster");
+        }
+        finally
+        {
+            dbobj.dbManager.Close();
+            dbobj.dbManager.Dispose();
+        }
         return myds.GetXml();
     }
     [WebMethod]
@@ -83,21 +99,29 @@ public class WebService : System.Web.Services.WebService
     {
         DataSet myds = new DataSet();
         dbobj.dbManager.Open();
-        dbobj.dbManager.CreateParameters(13);
-        dbobj.dbManager.AddParameters(0, "@flag", 5, "Input", 0);
-        dbobj.dbManager.AddParameters(1, "@ItemID", Convert.ToInt32(itemid), "Input", 0);
-        dbobj.dbManager.AddParameters(2, "@ChallanID", 0, "Input", 0);
-        dbobj.dbManager.AddParameters(3, "@ItemNm", "", "Input", 0);
-        dbobj.dbManager.AddParameters(4, "@ItemDescription", "", "Input", 0);
-        dbobj.dbManager.AddParameters(5, "@Qty", "0", "Input", 0);
-        dbobj.dbManager.AddParameters(6, "@Returnable","0", "Input", 0);
-        dbobj.dbManager.AddParameters(7, "@Specification", "", "Input", 0);
-        dbobj.dbManager.AddParameters(8, "@Grade", "", "Input", 0);
-        dbobj.dbManager.AddParameters(9, "@Status", "", "Input", 0);
-        dbobj.dbManager.AddParameters(10, "@ResultId", 0, "Output", 0);
-        dbobj.dbManager.AddParameters(11, "@OutParaID", "inoutparam", "Output", 150);
-        dbobj.dbManager.AddParameters(12, "@OutParaTable", "inoutparam", "Output", 150);
-        myds = dbobj.dbManager.ExecuteDataSet(CommandType.StoredProcedure, "sp_tbChallanItem");
+        try
+        {
+            dbobj.dbManager.CreateParameters(13);
+            dbobj.dbManager.AddParameters(0, "@flag", 5, "Input", 0);
+            dbobj.dbManager.AddParameters(1, "@ItemID", Convert.ToInt32(itemid), "Input", 0);
+            dbobj.dbManager.AddParameters(2, "@ChallanID", 0, "Input", 0);
+            dbobj.dbManager.AddParameters(3, "@ItemNm", "", "Input", 0);
+            dbobj.dbManager.AddParameters(4, "@ItemDescription", "", "Input", 0);
+            dbobj.dbManager.AddParameters(5, "@Qty", "0", "Input", 0);
+            dbobj.dbManager.AddParameters(6, "@Returnable","0", "Input", 0);
+            dbobj.dbManager.AddParameters(7, "@Specification", "", "Input", 0);
+            dbobj.dbManager.AddParameters(8, "@Grade", "", "Input", 0);
+            dbobj.dbManager.AddParameters(9, "@Status", "", "Input", 0);
+            dbobj.dbManager.AddParameters(10, "@ResultId", 0, "Output", 0);
+            dbobj.dbManager.AddParameters(11, "@OutParaID", "inoutparam", "Output", 150);
+            dbobj.dbManager.AddParameters(12, "@OutParaTable", "inoutparam", "Output", 150);
+            myds = dbobj.dbManager.ExecuteDataSet(CommandType.StoredProcedure, "sp_tbChallanItem");
+        }
+        finally
+        {
+            dbobj.dbManager.Close();
+            dbobj.dbManager.Dispose();
+        }
         return myds.GetXml();
     }
     [WebMethod]
@@ -127,19 +151,27 @@ public class WebService : System.Web.Services.WebService
         List<string> SpecName = new List<String>();
         string connectionString = Convert.ToString(ConfigurationManager.ConnectionStrings["dbLIMSConnString"]);
         dbobj.dbManager.Open();
-        dbobj.dbManager.CreateParameters(7);
-        dbobj.dbManager.AddParameters(0, "@flag", 2, "Input", 0);
-        dbobj.dbManager.AddParameters(1, "@SpecID", count, "Input", 0);
-        dbobj.dbManager.AddParameters(2, "@SpecNm", prefixText, "Input", 0);
-        dbobj.dbManager.AddParameters(3, "@SpecDescription","temp" , "Input", 0);
-        dbobj.dbManager.AddParameters(4, "@ResultId", "inoutparam", "Output", 150);
-        dbobj.dbManager.AddParameters(5, "@OutParaID", "inoutparam", "Output", 150);
-        dbobj.dbManager.AddParameters(6, "@OutParaTable", "inoutparam", "Output", 150);
-        DataSet myds = dbobj.dbManager.ExecuteDataSet(CommandType.StoredProcedure, "sp_tbSpecification");
-        for (int i = 0; i < myds.Tables[0].Rows.Count; i++)
+        try
         {
-            string key = AutoCompleteExtender.CreateAutoCompleteItem(myds.Tables[0].Rows[i]["SpecNm"].ToString(), myds.Tables[0].Rows[i]["SpecID"].ToString());
-            SpecName.Add(key);
+            dbobj.dbManager.CreateParameters(7);
+            dbobj.dbManager.AddParameters(0, "@flag", 2, "Input", 0);
+            dbobj.dbManager.AddParameters(1, "@SpecID", count, "Input", 0);
+            dbobj.dbManager.AddParameters(2, "@SpecNm", prefixText, "Input", 0);
+            dbobj.dbManager.AddParameters(3, "@SpecDescription","temp" , "Input", 0);
+            dbobj.dbManager.AddParameters(4, "@ResultId", "inoutparam", "Output", 150);
+            dbobj.dbManager.AddParameters(5, "@OutParaID", "inoutparam", "Output", 150);
+            dbobj.dbManager.AddParameters(6, "@OutParaTable", "inoutparam", "Output", 150);
+            DataSet myds = dbobj.dbManager.ExecuteDataSet(CommandType.StoredProcedure, "sp_tbSpecification");
+            for (int i = 0; i < myds.Tables[0].Rows.Count; i++)
+            {
+                string key = AutoCompleteExtender.CreateAutoCompleteItem(myds.Tables[0].Rows[i]["SpecNm"].ToString(), myds.Tables[0].Rows[i]["SpecID"].ToString());
+                SpecName.Add(key);
+            }
+        }
+        finally
+        {
+            dbobj.dbManager.Close();
+            dbobj.dbManager.Dispose();
         }
         return SpecName.ToArray();
 
@@ -148,7 +180,7 @@ public class WebService : System.Web.Services.WebService
     public string GetParaList(string strspecid,string gradecode)
     {
         int strid = 0;
-        strid =  Convert.ToInt16(strspecid);
+        strid =  Convert.ToInt32(strspecid);
         List<string> paraname = new List<string>();
         ArrayList strpara = new ArrayList();
         DataSet tempds = new DataSet();
@@ -156,26 +188,34 @@ public class WebService : System.Web.Services.WebService
         if (strid != 0 && gradecode != "")
         {
             dbobj.dbManager.Open();
-            dbobj.dbManager.CreateParameters(9);
-            dbobj.dbManager.AddParameters(0, "@flag", 12, "Input", 0);
-            dbobj.dbManager.AddParameters(1, "@GradeID", "1", "Input", 0);
-            dbobj.dbManager.AddParameters(2, "@SpecID", Convert.ToInt32(strid), "Input", 0);
-            
-            dbobj.dbManager.AddParameters(3, "@TestTypeID", "0", "Input", 0);
-            dbobj.dbManager.AddParameters(4, "@GradeCode",gradecode, "Input", 0);
-          
-          
-            dbobj.dbManager.AddParameters(5, "@GradeDescription", "", "Input", 0);
-            dbobj.dbManager.AddParameters(6, "@ResultId", "inoutparam", "Output", 150);
-            dbobj.dbManager.AddParameters(7, "@OutParaID", "inoutparam", "Output", 150);
-            dbobj.dbManager.AddParameters(8, "@OutParaTable", "inoutparam", "Output", 150);
-            myds = dbobj.dbManager.ExecuteDataSet(CommandType.StoredProcedure, "sp_tbGradeMaster");
-            for (int i = 0; i < myds.Tables[0].Rows.Count; i++)
+            try
             {
-                if (!strpara.Contains(Convert.ToString(myds.Tables[0].Rows[i]["ParaID"])))
+                dbobj.dbManager.CreateParameters(9);
+                dbobj.dbManager.AddParameters(0, "@flag", 12, "Input", 0);
+                dbobj.dbManager.AddParameters(1, "@GradeID", "1", "Input", 0);
+                dbobj.dbManager.AddParameters(2, "@SpecID", Convert.ToInt32(strid), "Input", 0);
+            
+                dbobj.dbManager.AddParameters(3, "@TestTypeID", "0", "Input", 0);
+                dbobj.dbManager.AddParameters(4, "@GradeCode",gradecode, "Input", 0);
+          
+          
+                dbobj.dbManager.AddParameters(5, "@GradeDescription", "", "Input", 0);
+                dbobj.dbManager.AddParameters(6, "@ResultId", "inoutparam", "Output", 150);
+                dbobj.dbManager.AddParameters(7, "@OutParaID", "inoutparam", "Output", 150);
+                dbobj.dbManager.AddParameters(8, "@OutParaTable", "inoutparam", "Output", 150);
+                myds = dbobj.dbManager.ExecuteDataSet(CommandType.StoredProcedure, "sp_tbGradeMaster");
+                for (int i = 0; i < myds.Tables[0].Rows.Count; i++)
                 {
-                    strpara.Add(Convert.ToString(myds.Tables[0].Rows[i]["ParaID"]));
+                    if (!strpara.Contains(Convert.ToString(myds.Tables[0].Rows[i]["ParaID"])))
+                    {
+                        strpara.Add(Convert.ToString(myds.Tables[0].Rows[i]["ParaID"]));
+                    }
                 }
+            }
+            finally
+            {
+                dbobj.dbManager.Close();
+                dbobj.dbManager.Dispose();
             }
             }
         return myds.GetXml();
@@ -188,35 +228,47 @@ public class WebService : System.Web.Services.WebService
 int specID = 0;
 if (strspeciification != ""){
          dbobj.dbManager.Open();
-            dbobj.dbManager.CreateParameters(7);
-            dbobj.dbManager.AddParameters(0, "@flag", 8, "Input", 0);
-            dbobj.dbManager.AddParameters(1, "@SpecID", 0, "Input", 0);
-            dbobj.dbManager.AddParameters(2, "@SpecNm", Convert.ToString(strspeciification), "Input", 0);
-            dbobj.dbManager.AddParameters(3, "@SpecDescription", "", "Input", 0);
-            dbobj.dbManager.AddParameters(4, "@ResultId", 0, "Output", 0);
-            dbobj.dbManager.AddParameters(5, "@OutParaID", "inoutparam", "Output", 150);
-            dbobj.dbManager.AddParameters(6, "@OutParaTable", "inoutparam", "Output", 150);
-            specID = Convert.ToInt32(dbobj.dbManager.ExecuteScalar(CommandType.StoredProcedure, "sp_tbSpecification"));
-            dbobj.dbManager.Close();
-            dbobj.dbManager.Dispose();
+         try
+         {
+                dbobj.dbManager.CreateParameters(7);
+                dbobj.dbManager.AddParameters(0, "@flag", 8, "Input", 0);
+                dbobj.dbManager.AddParameters(1, "@SpecID", 0, "Input", 0);
+                dbobj.dbManager.AddParameters(2, "@SpecNm", Convert.ToString(strspeciification), "Input", 0);
+                dbobj.dbManager.AddParameters(3, "@SpecDescription", "", "Input", 0);
+                dbobj.dbManager.AddParameters(4, "@ResultId", 0, "Output", 0);
+                dbobj.dbManager.AddParameters(5, "@OutParaID", "inoutparam", "Output", 150);
+                dbobj.dbManager.AddParameters(6, "@OutParaTable", "inoutparam", "Output", 150);
+                specID = Convert.ToInt32(dbobj.dbManager.ExecuteScalar(CommandType.StoredProcedure, "sp_tbSpecification"));
+         }
+         finally
+         {
+             dbobj.dbManager.Close();
+             dbobj.dbManager.Dispose();
+         }
     }
             if (specID != 0)
             {
                 //************To get the default set of PARAMETERS for that enquiry
                 dbobj.dbManager.Open();
-                dbobj.dbManager.CreateParameters(9);
-                dbobj.dbManager.AddParameters(0, "@flag", 19, "Input", 0);
-                dbobj.dbManager.AddParameters(1, "@GradeID", 0, "Input", 0);
-                dbobj.dbManager.AddParameters(2, "@SpecID", Convert.ToInt32(specID), "Input", 0);
-                dbobj.dbManager.AddParameters(3, "@TestTypeID", 0, "Input", 0);
-                dbobj.dbManager.AddParameters(4, "@GradeCode", Convert.ToString(gradecode), "Input", 0);
-                dbobj.dbManager.AddParameters(5, "@GradeDescription", Convert.ToString(paranm), "Input", 0);
-                dbobj.dbManager.AddParameters(6, "@ResultId", 0, "Output", 0);
-                dbobj.dbManager.AddParameters(7, "@OutParaID", "inoutparam", "Output", 150);
-                dbobj.dbManager.AddParameters(8, "@OutParaTable", "inoutparam", "Output", 150);
-                myds = dbobj.dbManager.ExecuteDataSet(CommandType.StoredProcedure, "sp_tbGradeMaster");
-                dbobj.dbManager.Close();
-                dbobj.dbManager.Dispose();
+                try
+                {
+                    dbobj.dbManager.CreateParameters(9);
+                    dbobj.dbManager.AddParameters(0, "@flag", 19, "Input", 0);
+                    dbobj.dbManager.AddParameters(1, "@GradeID", 0, "Input", 0);
+                    dbobj.dbManager.AddParameters(2, "@SpecID", Convert.ToInt32(specID), "Input", 0);
+                    dbobj.dbManager.AddParameters(3, "@TestTypeID", 0, "Input", 0);
+                    dbobj.dbManager.AddParameters(4, "@GradeCode", Convert.ToString(gradecode), "Input", 0);
+                    dbobj.dbManager.AddParameters(5, "@GradeDescription", Convert.ToString(paranm), "Input", 0);
+                    dbobj.dbManager.AddParameters(6, "@ResultId", 0, "Output", 0);
+                    dbobj.dbManager.AddParameters(7, "@OutParaID", "inoutparam", "Output", 150);
+                    dbobj.dbManager.AddParameters(8, "@OutParaTable", "inoutparam", "Output", 150);
+                    myds = dbobj.dbManager.ExecuteDataSet(CommandType.StoredProcedure, "sp_tbGradeMaster");
+                }
+                finally
+                {
+                    dbobj.dbManager.Close();
+                    dbobj.dbManager.Dispose();
+                }
             }return myds.GetXml();
     }
     [WebMethod]
@@ -225,21 +277,27 @@ if (strspeciification != ""){
         int paraid = 0;
         bool success = false;
         dbobj.dbManager.Open();
-        dbobj.dbManager.CreateParameters(11);
-        dbobj.dbManager.AddParameters(0, "@flag", 20, "Input", 0);
-        dbobj.dbManager.AddParameters(1, "@TestID", Convert.ToInt32(testid), "Input", 0);
-        dbobj.dbManager.AddParameters(2, "@ItemID", Convert.ToInt32(itemid), "Input", 0);
-        dbobj.dbManager.AddParameters(3, "@ParaID", 0, "Input", 0);
-        dbobj.dbManager.AddParameters(4, "@TestTypeID", "0", "Input", 0);
-        dbobj.dbManager.AddParameters(5, "@SampleIterationNo", "0", "Input", 0);
-        dbobj.dbManager.AddParameters(6, "@Result", "", "Input", 0);
-        dbobj.dbManager.AddParameters(7, "@Remark", paranm, "Input", 0);
-        dbobj.dbManager.AddParameters(8, "@ResultId", 0, "Output", 0);
-        dbobj.dbManager.AddParameters(9, "@OutParaID", "inoutparam", "Output", 150);
-        dbobj.dbManager.AddParameters(10, "@OutParaTable", "inoutparam", "Output", 150);
-        paraid = Convert.ToInt32(dbobj.dbManager.ExecuteScalar(CommandType.StoredProcedure, "sp_tbSampleTestDetails"));
-        dbobj.dbManager.Close();
-        dbobj.dbManager.Dispose();
+        try
+        {
+            dbobj.dbManager.CreateParameters(11);
+            dbobj.dbManager.AddParameters(0, "@flag", 20, "Input", 0);
+            dbobj.dbManager.AddParameters(1, "@TestID", Convert.ToInt32(testid), "Input", 0);
+            dbobj.dbManager.AddParameters(2, "@ItemID", Convert.ToInt32(itemid), "Input", 0);
+            dbobj.dbManager.AddParameters(3, "@ParaID", 0, "Input", 0);
+            dbobj.dbManager.AddParameters(4, "@TestTypeID", "0", "Input", 0);
+            dbobj.dbManager.AddParameters(5, "@SampleIterationNo", "0", "Input", 0);
+            dbobj.dbManager.AddParameters(6, "@Result", "", "Input", 0);
+            dbobj.dbManager.AddParameters(7, "@Remark", paranm, "Input", 0);
+            dbobj.dbManager.AddParameters(8, "@ResultId", 0, "Output", 0);
+            dbobj.dbManager.AddParameters(9, "@OutParaID", "inoutparam", "Output", 150);
+            dbobj.dbManager.AddParameters(10, "@OutParaTable", "inoutparam", "Output", 150);
+            paraid = Convert.ToInt32(dbobj.dbManager.ExecuteScalar(CommandType.StoredProcedure, "sp_tbSampleTestDetails"));
+        }
+        finally
+        {
+            dbobj.dbManager.Close();
+            dbobj.dbManager.Dispose();
+        }
         if (paraid == 0)
         {
             success = false;

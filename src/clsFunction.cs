@@ -28,16 +28,15 @@ public class clsFunction
     }
 
     /// <summary>
-    /// Values follow eActionCategory only up to Role_Deleted. New_Department_Added is pinned to 8
-    /// and Department_Updated to 10, so 9 has no name. From there each value runs one past the
-    /// matching category, so map members by name, not by number.
+    /// Values run on from 0 in order: Role_Deleted is 8, New_Department_Added 9 and Department_Updated 10.
+    /// They are not eActionCategory's numbers, so map members by name, not by number.
     /// </summary>
     public enum eActionComment
     {
         ERROR_MESSAGE, Record_Already_Exist, Database_Connection_Lost, Server_Connection_Lost,
         Connection_Timeout, Server_not_Available,
         New_Role_Added, Role_Updated,
-        Role_Deleted, New_Department_Added = 8,
+        Role_Deleted, New_Department_Added = 9,
         Department_Updated = 10, Department_Deleted, New_user_Added,
         User_Updated, User_Deleted, New_Customer_Added, Customer_Updated,
         Customer_Deleted, New_TestType_Added, TestType_Updated, TestType_Deleted,
@@ -79,10 +78,16 @@ public class clsFunction
     {
 
         dbobj.dbManager.Open();
-        // The integer arguments go in unquoted, and their decimal form cannot carry a quote.
-        dbobj.dbManager.ExecuteNonQuery(System.Data.CommandType.Text, "insert into tbAuditLog(UserID,LogDateTime,LogCatID,EntityID,EntityName,Comments,Status) values("
-                                    + UserID + ",'" + SqlText(LogDateTime) + "'," + LogCatID + "," + EntityID + ",'" + SqlText(EntityName) + "'," + Comments + ",'" + SqlText(Status) + "')");
-        dbobj.dbManager.Close();
+        try
+        {
+            // The integer arguments go in unquoted, and their decimal form cannot carry a quote.
+            dbobj.dbManager.ExecuteNonQuery(System.Data.CommandType.Text, "insert into tbAuditLog(UserID,LogDateTime,LogCatID,EntityID,EntityName,Comments,Status) values("
+                                        + UserID + ",'" + SqlText(LogDateTime) + "'," + LogCatID + "," + EntityID + ",'" + SqlText(EntityName) + "'," + Comments + ",'" + SqlText(Status) + "')");
+        }
+        finally
+        {
+            dbobj.dbManager.Close();
+        }
     
     
     }

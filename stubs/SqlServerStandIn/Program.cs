@@ -18,6 +18,7 @@ Console.WriteLine($"SQL Server stand-in on 127.0.0.1:{port}, handing on to Maria
 while (true)
 {
     TcpClient client = listener.AcceptTcpClient();
+    client.NoDelay = true;
     new Thread(() => new TdsSession(client, mariaDbPort).Run()) { IsBackground = true }.Start();
 }
 

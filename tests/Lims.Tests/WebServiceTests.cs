@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using Xunit;
 
 // Jobs 1 to 9 through WebService, on the rows of testdata.sql, reached through the SQL Server stand-in.
@@ -83,5 +85,24 @@ public class WebServiceTests
     {
         Assert.True(service.CheckResultEnteredPara("1", "1", "Tensile"));
         Assert.False(service.CheckResultEnteredPara("1", "1", "Yield"));
+    }
+
+    [Fact]
+    public void EachCallGivesItsConnectionBack()
+    {
+        // The services stay alive, so a connection that one leaves open is never reclaimed; the pool holds 100.
+        List<WebService> services = new List<WebService>();
+        Func<WebService, object>[] calls =
+        {
+            s => s.FetchOneCustomer("1"), s => s.FetchChallan("1"), s => s.FetchChallanItem("1"),
+            s => s.GetCompletionList("IS", 1), s => s.GetParaList("1", "E250"),
+            s => Assert.Throws<FormatException>(() => s.FetchChallan("C-77"))
+        };
+        foreach (Func<WebService, object> call in calls)
+            for (int i = 0; i <= 100; i++)
+            {
+                services.Add(new WebService());
+                call(services[services.Count - 1]);
+            }
     }
 }
