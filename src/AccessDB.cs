@@ -7,6 +7,6 @@ public class AccessDB
 	public AccessDB()
 	{
         // Throws if the dbLIMSConnString entry is missing from configuration.
-        dbManager = new DBManager((DataProvider)(int)enDataProviders.SqlClient, ConfigurationManager.ConnectionStrings["dbLIMSConnString"].ToString());
+        dbManager = new DBManager((DataProvider)enDataProviders.SqlClient, ConfigurationManager.ConnectionStrings["dbLIMSConnString"].ToString());
 	}
 }

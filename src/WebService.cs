@@ -193,7 +193,7 @@ public class WebService : System.Web.Services.WebService
                 dbobj.dbManager.CreateParameters(9);
                 dbobj.dbManager.AddParameters(0, "@flag", 12, "Input", 0);
                 dbobj.dbManager.AddParameters(1, "@GradeID", "1", "Input", 0);
-                dbobj.dbManager.AddParameters(2, "@SpecID", Convert.ToInt32(strid), "Input", 0);
+                dbobj.dbManager.AddParameters(2, "@SpecID", strid, "Input", 0);
             
                 dbobj.dbManager.AddParameters(3, "@TestTypeID", "0", "Input", 0);
                 dbobj.dbManager.AddParameters(4, "@GradeCode",gradecode, "Input", 0);
@@ -233,7 +233,7 @@ if (strspeciification != ""){
                 dbobj.dbManager.CreateParameters(7);
                 dbobj.dbManager.AddParameters(0, "@flag", 8, "Input", 0);
                 dbobj.dbManager.AddParameters(1, "@SpecID", 0, "Input", 0);
-                dbobj.dbManager.AddParameters(2, "@SpecNm", Convert.ToString(strspeciification), "Input", 0);
+                dbobj.dbManager.AddParameters(2, "@SpecNm", strspeciification, "Input", 0);
                 dbobj.dbManager.AddParameters(3, "@SpecDescription", "", "Input", 0);
                 dbobj.dbManager.AddParameters(4, "@ResultId", 0, "Output", 0);
                 dbobj.dbManager.AddParameters(5, "@OutParaID", "inoutparam", "Output", 150);
@@ -255,10 +255,10 @@ if (strspeciification != ""){
                     dbobj.dbManager.CreateParameters(9);
                     dbobj.dbManager.AddParameters(0, "@flag", 19, "Input", 0);
                     dbobj.dbManager.AddParameters(1, "@GradeID", 0, "Input", 0);
-                    dbobj.dbManager.AddParameters(2, "@SpecID", Convert.ToInt32(specID), "Input", 0);
+                    dbobj.dbManager.AddParameters(2, "@SpecID", specID, "Input", 0);
                     dbobj.dbManager.AddParameters(3, "@TestTypeID", 0, "Input", 0);
-                    dbobj.dbManager.AddParameters(4, "@GradeCode", Convert.ToString(gradecode), "Input", 0);
-                    dbobj.dbManager.AddParameters(5, "@GradeDescription", Convert.ToString(paranm), "Input", 0);
+                    dbobj.dbManager.AddParameters(4, "@GradeCode", gradecode, "Input", 0);
+                    dbobj.dbManager.AddParameters(5, "@GradeDescription", paranm, "Input", 0);
                     dbobj.dbManager.AddParameters(6, "@ResultId", 0, "Output", 0);
                     dbobj.dbManager.AddParameters(7, "@OutParaID", "inoutparam", "Output", 150);
                     dbobj.dbManager.AddParameters(8, "@OutParaTable", "inoutparam", "Output", 150);
