@@ -133,15 +133,11 @@ public class WebService : System.Web.Services.WebService
         adap.SelectCommand.Parameters.Add("@prefixText", SqlDbType.VarChar, 50).Value = prefixText + "%";
         DataTable dtb = new DataTable();
         adap.Fill(dtb);
-        string[] items = new string[dtb.Rows.Count];
         List<string> autoComplete = new List<string>();
-        int i = 0;
         foreach (DataRow dr in dtb.Rows)
         {
-            items.SetValue(dr["SpecNm"].ToString(), i);
             string key = AutoCompleteExtender.CreateAutoCompleteItem(dr["SpecNm"].ToString(), dr["SpecID"].ToString());
             autoComplete.Add(key);
-            i = i + 1;
         }
         return autoComplete.ToArray();
     }
@@ -149,7 +145,6 @@ public class WebService : System.Web.Services.WebService
     public string[] GetCompletionList(string prefixText,int count)
     {
         List<string> SpecName = new List<String>();
-        string connectionString = Convert.ToString(ConfigurationManager.ConnectionStrings["dbLIMSConnString"]);
         dbobj.dbManager.Open();
         try
         {
@@ -179,13 +174,10 @@ public class WebService : System.Web.Services.WebService
     [WebMethod]
     public string GetParaList(string strspecid,string gradecode)
     {
-        int strid = 0;
-        strid =  Convert.ToInt32(strspecid);
-        List<string> paraname = new List<string>();
+        int specID = Convert.ToInt32(strspecid);
         ArrayList strpara = new ArrayList();
-        DataSet tempds = new DataSet();
         DataSet myds = new DataSet();
-        if (strid != 0 && gradecode != "")
+        if (specID != 0 && gradecode != "")
         {
             dbobj.dbManager.Open();
             try
@@ -193,7 +185,7 @@ public class WebService : System.Web.Services.WebService
                 dbobj.dbManager.CreateParameters(9);
                 dbobj.dbManager.AddParameters(0, "@flag", 12, "Input", 0);
                 dbobj.dbManager.AddParameters(1, "@GradeID", "1", "Input", 0);
-                dbobj.dbManager.AddParameters(2, "@SpecID", strid, "Input", 0);
+                dbobj.dbManager.AddParameters(2, "@SpecID", specID, "Input", 0);
             
                 dbobj.dbManager.AddParameters(3, "@TestTypeID", "0", "Input", 0);
                 dbobj.dbManager.AddParameters(4, "@GradeCode",gradecode, "Input", 0);
