@@ -12,7 +12,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.Script.Serialization;
-using System.Collections.Generic;
 using System.Web.Services;
 using AjaxControlToolkit;
 
